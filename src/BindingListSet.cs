@@ -32,7 +32,7 @@ namespace Utilities
             this.Comparer = comparer;
             // The initial copy is sorted once, so later inserts can rely on the list already being
             // in comparer order.
-            TargetList = new BindingList<T>((comparer != null ? this.SourceSet.OrderBy(t => t, comparer) : this.SourceSet).ToList());
+            TargetList = new BindingList<T>((comparer != null ? this.SourceSet.OrderBy(t => t, comparer) : (IEnumerable<T>)this.SourceSet).ToList());
             BindingList = TargetList;
             this.SourceSet.SetChanged += this.SourceSet_SetChanged;
             TargetList.ListChanged += this.TargetList_ListChanged;

@@ -52,7 +52,7 @@ namespace Utilities
         /// </summary>
         public IEnumerator<T> GetEnumerator()
         {
-            return this.Source.Cast<T>().GetEnumerator();
+            return Enumerable.Cast<T>(this.Source).GetEnumerator();
         }
 
         public IImmutableCollection<T> ToImmutable()

@@ -39,11 +39,11 @@ namespace Utilities
                 // excludes the new item.
                 case ListChangedType.ItemAdded:
                     OnSetChanged(new SetChangedEventArgs<T>(
-                        AsCollection(Older), 
+                        Older.AsCollection(), 
                         SetChangeInfo.Add(Newer[e.NewIndex])));
-                    // Appending is enough here because set order is not tracked; the snapshot is
-                    // only read by position for changes and deletes.
-                    Older = Older.Add(Newer[e.NewIndex]);
+                    // The snapshot is read by position for changes and deletes, so the item goes
+                    // where the list put it.
+                    Older = Older.Insert(e.NewIndex, Newer[e.NewIndex]);
                     break;
                 case ListChangedType.ItemChanged:
                     T oldItem = Older[e.NewIndex];
@@ -53,7 +53,7 @@ namespace Utilities
                     if (!EqualityComparer<T>.Default.Equals(oldItem, newItem))
                     {
                         OnSetChanged(new SetChangedEventArgs<T>(
-                            AsCollection(Older), 
+                            Older.AsCollection(), 
                             SetChangeInfo.Replace(oldItem, newItem)));
                     }
                     Older = Older.SetItem(e.NewIndex, newItem);
@@ -61,7 +61,7 @@ namespace Utilities
                 // The deleted item can only be read from Older, since the list no longer holds it.
                 case ListChangedType.ItemDeleted:
                     OnSetChanged(new SetChangedEventArgs<T>(
-                        AsCollection(Older), 
+                        Older.AsCollection(), 
                         SetChangeInfo.Remove(Older[e.NewIndex])));
                     Older = Older.RemoveAt(e.NewIndex);
                     break;
@@ -69,9 +69,9 @@ namespace Utilities
                 // adding every current one.
                 case ListChangedType.Reset:
                     OnSetChanged(new SetChangedEventArgs<T>(
-                        AsCollection(Older),
-                        Concat(
-                            AsCollection(Older).Select(item => SetChangeInfo.Remove(item)),
+                        Older.AsCollection(),
+                        ImmutableCollection.Concat(
+                            Older.AsCollection().Select(item => SetChangeInfo.Remove(item)),
                             Newer.ToImmutableCollection().Select(item => SetChangeInfo.Add(item)))));
                     Older = ImmutableList.Create<T>().AddRange(Newer);
                     break;

@@ -26,8 +26,8 @@ namespace Utilities
         }
 
         /// <summary>
-        /// Runs the action and swallows any exception, so the caller continues whatever happens;
-        /// firstSentence is not used.
+        /// Runs the action and logs any exception to the SimpleLog under firstSentence, so the
+        /// caller continues whatever happens.
         /// </summary>
         public static void LogException(string firstSentence, Action action)
         {
@@ -35,9 +35,9 @@ namespace Utilities
             {
                 action();
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                SimpleLog.Log(new Exception(firstSentence, e));
             }
         }
 

@@ -248,6 +248,7 @@ namespace Utilities
             }
             else
             {
+                enumerator.Dispose();
                 return LinkedList.Empty<T>();
             }
         }

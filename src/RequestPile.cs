@@ -147,7 +147,7 @@ namespace Utilities
 					{
 						// The Empty handler is subscribed before any request is disposed, so the
 						// event raised by the last disposal is caught.
-						emptied = Tasks.WaitForEvent<EventHandler>(handler => Empty += handler, handler => Empty -= handler);
+						emptied = Tasks.WaitForEvent(handler => Empty += handler, handler => Empty -= handler, System.Threading.CancellationToken.None);
 						foreach(var info in Pending.Values.ToList())
 						{
 							info.Dispose();

@@ -22,21 +22,37 @@ namespace Utilities.Diagnostics
         [Conditional("DEBUG")]
         public static void Assert(bool condition, string errorMessage)
         {
+            if (!condition)
+            {
+                throw new AssertException(errorMessage);
+            }
         }
 
         [Conditional("DEBUG")]
         public static void Assert(bool condition)
         {
+            if (!condition)
+            {
+                throw new AssertException("Assertion failed.");
+            }
         }
 
         [Conditional("DEBUG")]
         public static void AssertIsInRange(int number, int min, int max)
         {
+            if (number < min || number > max)
+            {
+                throw new AssertIsInRangeException(number, min, max);
+            }
         }
 
         [Conditional("DEBUG")]
         public static void AssertIsNotNull(object obj)
         {
+            if (obj == null)
+            {
+                throw new AssertIsNotNullException();
+            }
         }
 
         /// <summary>
@@ -46,6 +62,10 @@ namespace Utilities.Diagnostics
         {
             for (int i = 0; i < objects.Length; i += 1)
             {
+                if (objects[i] == null)
+                {
+                    throw new AssertIsNotNullException();
+                }
             }
         }
     }

@@ -1,0 +1,9 @@
+using System;
+
+namespace Utilities
+{
+    public interface IDisposableRequest : IDisposable
+    {
+        long Id { get; }
+    }
+}

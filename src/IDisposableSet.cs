@@ -1,0 +1,8 @@
+using System;
+
+namespace Utilities
+{
+    public interface IDisposableSet<out T> : IObservableSet<T>, IDisposable
+    {
+    }
+}

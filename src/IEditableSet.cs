@@ -1,0 +1,6 @@
+namespace Utilities
+{
+    public interface IEditableSet<T> : IObservableSet<T>, IEditable<T>
+    {
+    }
+}

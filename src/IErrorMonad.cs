@@ -1,0 +1,11 @@
+using System;
+
+namespace Utilities
+{
+    /// <summary>
+    /// A union whose error side is an exception.
+    /// </summary>
+    public interface IErrorMonad : IUnionE<Exception>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Utilities
+{
+    public interface IMaybe<out T> : IMaybe, IUnion<T, Void>
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Utilities
+{
+    public interface IProperty<T> : IPropertySource<T>
+    {
+        new T Value { get; set; }
+    }
+}

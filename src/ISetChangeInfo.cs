@@ -1,0 +1,11 @@
+using System;
+
+namespace Utilities
+{
+    public interface ISetChangeInfo
+    {
+        SetChangedMode Mode { get; }
+        Object OldItem { get; }
+        Object NewItem { get; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Utilities
+{
+    public interface ISetChangedEventArgs
+    {
+        IImmutableCollection<Object> OldItems { get; }
+        IImmutableCollection<ISetChangeInfo> Changes { get; }
+    }
+}

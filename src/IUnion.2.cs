@@ -1,0 +1,6 @@
+namespace Utilities
+{
+    public interface IUnion<out T, out E> : IUnionT<T>, IUnionE<E>
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Utilities
+{
+    public interface IUnionE<out E> : IUnion
+    {
+        new E Error { get; }
+    }
+}

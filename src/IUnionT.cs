@@ -1,0 +1,7 @@
+namespace Utilities
+{
+    public interface IUnionT<out T> : IUnion
+    {
+        new T Value { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Utilities
+{
+    public interface IValue<out T>
+    {
+        ValueType Type { get; }
+        T Value { get; }
+    }
+}

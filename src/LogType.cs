@@ -1,0 +1,9 @@
+namespace Utilities
+{
+    public enum LogType
+    {
+        Info,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,9 @@
+namespace Utilities
+{
+    public enum SetChangedMode
+    {
+        ItemAdded,
+        ItemRemoved,
+        ItemReplaced
+    }
+}

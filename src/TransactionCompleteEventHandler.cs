@@ -1,0 +1,4 @@
+namespace Utilities
+{
+    public delegate void TransactionCompleteEventHandler(object sender, TransactionCompleteEventArgs e);
+}
