@@ -260,7 +260,7 @@ namespace Utilities
 
         public static IPropertySource<TResult> Merge<TA, TB, TC, TD, TE, TF, TResult>(this IPropertySource<TA> a, IPropertySource<TB> b, IPropertySource<TC> c, IPropertySource<TD> d, IPropertySource<TE> e, IPropertySource<TF> f, Func<TA, TB, TC, TD, TE, TF, TResult> selector)
         {
-            Debugging.AssertAreNotNull(a, b, c, d, e, selector);
+            Debugging.AssertAreNotNull(a, b, c, d, e, f, selector);
 
             return a.SelectMany(oldA => b.SelectMany(oldB => c.SelectMany(oldC => d.SelectMany(oldD => e.SelectMany(oldE => f.Select(fVal => selector(a.Value, b.Value, c.Value, d.Value, e.Value, fVal)))))));
         }

@@ -227,6 +227,7 @@ namespace Utilities.Tests
             Assert.IsType<AssertIsNotNullException>(error);
             Assert.Throws<AssertIsNotNullException>(() => PropertySource.Create<int>(null, () => 1));
             Assert.Throws<AssertIsNotNullException>(() => PropertySource.Create<int>(_ => ExplicitDisposable.Empty, null));
+            Assert.Throws<AssertIsNotNullException>(() => source.Merge(source, source, source, source, (IPropertySource<int>)null, (a, b, c, d, e, f) => a));
         }
     }
 }
