@@ -47,13 +47,15 @@ namespace Utilities
 		public static Action<Action<IErrorMonad<T>>> Try<T>(Action<Action<T>> action) =>
 			receiveErrorMonadT =>
 			{
-				// Only exceptions thrown synchronously while the action runs become error monads;
-				// a callback invoked later from another thread is outside this try.
+				// Only exceptions thrown synchronously while the action runs, before it delivers its
+				// value, become error monads; one thrown by the callback itself reaches the caller,
+				// and a callback invoked later from another thread is outside this try.
+				var delivered = false;
 				try
 				{
-					action(t => receiveErrorMonadT(ErrorMonad.Unit(t)));
+					action(t => { delivered = true; receiveErrorMonadT(ErrorMonad.Unit(t)); });
 				}
-				catch (Exception e) { receiveErrorMonadT(ErrorMonad.Error<T>(e)); }
+				catch (Exception e) when (!delivered) { receiveErrorMonadT(ErrorMonad.Error<T>(e)); }
 			};
 
 		public static Action<Action<IErrorMonad<T>>> Try<T>(Func<Action<Action<T>>> func) => 

@@ -100,10 +100,10 @@ namespace Utilities
                     var cachedValue = default(T);
                     var sendAndCache = new Action<T>(value =>
                     {
-                        // The observer is called before the cache is updated, so it can still see
-                        // the previous cached value during the callback.
-                        action();
+                        // The cache is updated before the observer is called, so a change the
+                        // observer makes itself is compared with the value just sent.
                         cachedValue = value;
+                        action();
                     });
                     var sendIfChanged = new Action(() =>
                     {

@@ -28,8 +28,8 @@ namespace Utilities
 			var expression = memberAccessExpression;
 			var member = (MemberExpression)expression.Body;
 			// The target part of the access is compiled and run on every call to obtain the
-			// instance.
-			var instance = Expression.Lambda(member.Expression).Compile().DynamicInvoke();
+			// instance; a static member has no target, and its instance is null.
+			var instance = member.Expression == null ? null : Expression.Lambda(member.Expression).Compile().DynamicInvoke();
 			return new MemberAccessInfo(instance, member.Member.Name);
 		}
 	}

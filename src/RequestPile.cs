@@ -327,6 +327,10 @@ namespace Utilities
                 _Target = target;
                 _Source.Any += _Source_Any;
                 _Source.Empty += _Source_Empty;
+                if (!_Source.IsEmpty)
+                {
+                    _Request = new Request(_Target);
+                }
             }
 
             /// <summary>

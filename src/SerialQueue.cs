@@ -15,6 +15,11 @@ namespace Utilities {
 		CancellationTokenSource Source;
 
 		/// <summary>
+		/// Set by Cancel, so a task cancelled while pending starts with its token cancelled.
+		/// </summary>
+		bool Cancelled;
+
+		/// <summary>
 		/// Mutex for accessing Source
 		/// </summary>
 		object SourceLocker = new object();
@@ -33,7 +38,10 @@ namespace Utilities {
 				var nRequest = requestPile.CreateRequest(new RequestExcuse("Serial Task"));
 				try {
 					// Make the CTS visible to external functions through Cancel method.
-					Source = nSource;
+					lock (SourceLocker) {
+						Source = nSource;
+						if (Cancelled) nSource.Cancel();
+					}
 					// Execute the task.
 					return action(nSource.Token);
 				}
@@ -51,11 +59,13 @@ namespace Utilities {
 		}
 
 		/// <summary>
-		/// Cancel the task if the task's running, otherwise nothing happens.
+		/// Cancel the task if the task's running; a pending task gets a cancelled token when it starts.
 		/// </summary>
 		public void Cancel() {
-			lock (SourceLocker)
+			lock (SourceLocker) {
+				Cancelled = true;
 				Source?.Cancel();
+			}
 		}
 	}
 

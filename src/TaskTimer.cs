@@ -37,12 +37,12 @@ namespace Utilities
                     {
                         await tick();
                         // LastTick is updated only after a successful tick; a failing tick is
-                        // swallowed and retried on the next poll.
+                        // logged and retried on the next poll.
                         LastTick = CurrentTime;
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-
+                        SimpleLog.Log(new Exception("TaskTimer tick failed.", ex));
                     }
                 }
                 await Task.Delay(1000);

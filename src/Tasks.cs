@@ -51,17 +51,17 @@ namespace Utilities {
 				}
 			});
 
-			// If the token is already cancelled, this callback runs at once, before the handler is
-			// added.
+			// An event raised on another thread before this line is missed. The handler is added
+			// before the cancellation is registered, so that a cancellation removes it.
+			addHandler(handler);
+
+			// If the token is already cancelled, this callback runs at once and removes the
+			// handler.
 			ctReg = cancellationToken.Register(() => {
 				removeHandler(handler);
 				ctReg?.Dispose();
 				tcs.TrySetCanceled();
 			});
-
-			// The handler is added last, so an event raised on another thread before this line is
-			// missed.
-			addHandler(handler);
 			return tcs.Task;
 		}
 
@@ -109,13 +109,13 @@ namespace Utilities {
 				}
 			});
 
+			addHandler(handler);
+
 			ctReg = cancellationToken.Register(() => {
 				removeHandler(handler);
 				ctReg?.Dispose();
 				tcs.TrySetCanceled();
 			});
-
-			addHandler(handler);
 			return tcs.Task;
 		}
 

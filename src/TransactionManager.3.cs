@@ -60,8 +60,15 @@ namespace Utilities
             {
                 throw new InvalidOperationException("Not in a transaction.");
             }
+            // Once a nested transaction has rolled back, a commit at any depth rolls back instead,
+            // so the outermost one reports failure and runs the handlers' Rollback.
+            if (Failed)
+            {
+                RollbackTransaction();
+                return;
+            }
             // Only the outermost commit applies changes, and only if no nested transaction rolled
-            // back first. A failed commit still lowers Depth without applying anything.
+            // back first.
             if (Depth == 1 && !Failed)
             {
                 ApplyChangeList(ChangeList);
@@ -70,8 +77,7 @@ namespace Utilities
             Depth -= 1;
             if (Depth == 0)
             {
-                // Listeners are raised before the handlers' Commit, and they report success even
-                // if an inner transaction rolled back.
+                // Listeners are raised before the handlers' Commit.
                 OnTransactionComplete(new TransactionCompleteEventArgs(true));
                 foreach (var transactionHandler in TransactionHandlers)
                 {

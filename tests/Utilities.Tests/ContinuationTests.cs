@@ -33,6 +33,12 @@ namespace Utilities.Tests
 
             Assert.Same(boom, error);
             Assert.False(laterStepRan);
+
+            // A throwing value handler is not handed the error as well.
+            error = null;
+            Assert.Same(boom, Assert.Throws<InvalidOperationException>(
+                () => Continuation.Try(() => 1).Run(n => throw boom, e => error = e)));
+            Assert.Null(error);
         }
 
         [Fact]

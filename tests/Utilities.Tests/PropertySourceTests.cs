@@ -85,6 +85,17 @@ namespace Utilities.Tests
             notify();
 
             Assert.Equal(2, count);
+
+            // An observer that changes the source again is told of that change once.
+            var other = 0;
+            var otherSource = PropertySource.Create(() => other, out Action notifyOther);
+            var seen = new List<int>();
+            using var reentered = otherSource.Distinct().RawSubscribe(() => { seen.Add(other); if (other == 1) { other = 2; notifyOther(); } });
+            notifyOther();
+            other = 1;
+            notifyOther();
+            notifyOther();
+            Assert.Equal(new[] { 0, 1, 2 }, seen);
         }
 
         [Fact]

@@ -129,8 +129,16 @@ namespace Utilities.Tests
             Assert.True(target.IsEmpty);
 
             propagation.Dispose();
-            source.CreateRequest();
+            var early = source.CreateRequest();
             Assert.True(target.IsEmpty);
+
+            // A propagation made while the source is busy follows it too.
+            using (source.PropagateTo(target))
+            {
+                Assert.False(target.IsEmpty);
+                early.Dispose();
+                Assert.True(target.IsEmpty);
+            }
         }
 
         [Fact]

@@ -70,7 +70,8 @@ namespace Utilities.Tests
         public void AnInnerRollbackKeepsTheOuterCommitFromApplying()
         {
             var manager = new Recorder();
-            using (var outer = manager.CreateTransaction())
+            var log = Log(manager);
+            using (var outer = manager.CreateTransaction(new TransactionHandlers(() => log.Add("committed"), () => log.Add("rolled back"))))
             {
                 manager.Record("a");
                 using (manager.CreateTransaction())
@@ -80,6 +81,8 @@ namespace Utilities.Tests
                 outer.Commit();
             }
             Assert.Empty(manager.Applied);
+            Assert.False(manager.InTransaction);
+            Assert.Equal(new[] { "failed", "rolled back" }, log);
 
             manager.Record("c");
             Assert.Equal(new[] { "c" }, manager.Applied);
