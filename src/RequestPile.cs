@@ -329,7 +329,7 @@ namespace Utilities
                 _Source.Empty += _Source_Empty;
                 if (!_Source.IsEmpty)
                 {
-                    _Request = new Request(_Target);
+                    _Source_Any(_Source, EventArgs.Empty);
                 }
             }
 

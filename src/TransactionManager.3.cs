@@ -67,9 +67,8 @@ namespace Utilities
                 RollbackTransaction();
                 return;
             }
-            // Only the outermost commit applies changes, and only if no nested transaction rolled
-            // back first.
-            if (Depth == 1 && !Failed)
+            // Only the outermost commit applies changes.
+            if (Depth == 1)
             {
                 ApplyChangeList(ChangeList);
             }
