@@ -289,7 +289,7 @@ namespace Utilities
         /// </summary>
         public static ICountable<T> ToCountable<T>(this IEnumerable<T> source)
         {
-            return ((IReadOnlyList<T>)source.ToList()).AsCountable();
+            return source.ToList().AsCountable();
         }
 
         public static ICountable<T> AsCountable<T>(this IReadOnlyList<T> source)

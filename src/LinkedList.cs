@@ -411,7 +411,7 @@ namespace Utilities
 				(head, tail) => comparer.Equals(item, head)
 								? tail.Remove(item, comparer)
 								: Cons(head, () => tail.Remove(item, comparer)),
-				(ILinkedList<T>)EmptyLinkedList<T>.Instance);
+				EmptyLinkedList<T>.Instance);
 		}
 
 		/// <summary>
@@ -427,7 +427,7 @@ namespace Utilities
 				(head, tail) => comparer.Equals(item, head)
 								? Cons(head, Cons(newItem, () => tail.InsertAfter(item, newItem, comparer)))
 								: Cons(head, tail.InsertAfter(item, newItem, comparer)),
-				(ILinkedList<T>)EmptyLinkedList<T>.Instance);
+				EmptyLinkedList<T>.Instance);
 		}
 
 		/// <summary>
@@ -442,7 +442,7 @@ namespace Utilities
 				(head, tail) => comparer.Equals(item, head)
 								? Cons(newItem, Cons(head, () => tail.InsertBefore(item, newItem, comparer)))
 								: Cons(head, tail.InsertBefore(item, newItem, comparer)),
-				(ILinkedList<T>)EmptyLinkedList<T>.Instance);
+				EmptyLinkedList<T>.Instance);
 		}
 
 		/// <summary>

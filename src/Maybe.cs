@@ -26,7 +26,7 @@ namespace Utilities
         // Static methods
         public static IMaybe<Void> ToVoid(this IMaybe condition)
             => condition.HasValue
-                ? (IMaybe<Void>)Just() //Call function to prevent TypeName.JustVoid call
+                ? Just() //Call function to prevent TypeName.JustVoid call
                 : Nothing<Void>();
         
         
@@ -108,16 +108,16 @@ namespace Utilities
         /// Neither the delegate nor the right-hand value is used when left is Nothing.
         /// </summary>
         public static IMaybe And<T>(this IMaybe<T> left, Func<T, IMaybe> right)
-            => left.HasValue ? right(left.Value) : (IMaybe)Nothing();
+            => left.HasValue ? right(left.Value) : Nothing();
 
         public static IMaybe<R> And<R>(this IMaybe left, Func<IMaybe<R>> right)
             => left.HasValue ? right() : MaybeValue<R>.Nothing;
 
         public static IMaybe And(this IMaybe left, Func<IMaybe> right)
-            => left.HasValue ? right() : (IMaybe)Nothing();
+            => left.HasValue ? right() : Nothing();
 
         public static IMaybe And(this IMaybe left, IMaybe right)
-            => left.HasValue ? right : (IMaybe)Nothing();
+            => left.HasValue ? right : Nothing();
     
         public static IMaybe<R> And<R>(this IMaybe left, IMaybe<R> right)
             => left.HasValue ? right : MaybeValue<R>.Nothing;
@@ -146,10 +146,10 @@ namespace Utilities
             => left.HasValue ? left : right();
 
         public static IMaybe Or<T>(this IMaybe<T> left, IMaybe right)
-            => left.HasValue ? (IMaybe)left : right;
+            => left.HasValue ? left : right;
 
         public static IMaybe Or<T>(this IMaybe<T> left, Func<IMaybe> right)
-            => left.HasValue ? (IMaybe)left : right();
+            => left.HasValue ? left : right();
 
         public static IMaybe Or(this IMaybe left, IMaybe right)
             => left.HasValue ? left: right;

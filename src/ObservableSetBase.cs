@@ -107,12 +107,12 @@ namespace Utilities
 
         public IEnumerator<T> GetEnumerator()
         {
-            return ((IReadOnlyCollection<T>)this.Set).GetEnumerator();
+            return this.Set.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return ((IReadOnlyCollection<T>)this.Set).GetEnumerator();
+            return this.Set.GetEnumerator();
         }
 
         public IImmutableCollection<T> ToImmutable()

@@ -25,8 +25,7 @@ namespace Utilities
 			{
 				throw new Exception("Expression must be a member access.");
 			}
-			var expression = memberAccessExpression;
-			var member = (MemberExpression)expression.Body;
+			var member = (MemberExpression)memberAccessExpression.Body;
 			// The target part of the access is compiled and run on every call to obtain the
 			// instance; a static member has no target, and its instance is null.
 			var instance = member.Expression == null ? null : Expression.Lambda(member.Expression).Compile().DynamicInvoke();

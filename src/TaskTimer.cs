@@ -59,7 +59,7 @@ namespace Utilities
         /// Whole seconds from DateTime.Now, 10,000,000 ticks per second, so a local clock change
         /// can shift the schedule.
         /// </summary>
-        private static long CurrentTime => DateTime.Now.Ticks / 10000000;
+        private static long CurrentTime => DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
 
         public void RunAgain()
         {

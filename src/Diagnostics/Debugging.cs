@@ -97,7 +97,7 @@ namespace Utilities.Diagnostics
         }
 
         public AssertIsNotNullException()
-            : this(string.Format("Expected a non null value."))
+            : this("Expected a non null value.")
         {
         }
     }
