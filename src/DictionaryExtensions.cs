@@ -59,17 +59,17 @@ namespace Utilities
 		/// </summary>
 		public static T GetOrSet<K, T>(this Dictionary<K, T> dictionary, K key, System.Func<T> create)
 		{
-			T t;
-			if (!dictionary.TryGetValue(key, out t))
-				dictionary[key] = t = create();
-			return t;
+			T value;
+			if (!dictionary.TryGetValue(key, out value))
+				dictionary[key] = value = create();
+			return value;
 		}
 
 		public static void Deconstruct<T1, T2>(
-			this KeyValuePair<T1, T2> tuple, out T1 key, out T2 value)
+			this KeyValuePair<T1, T2> pair, out T1 key, out T2 value)
 		{
-			key = tuple.Key;
-			value = tuple.Value;
+			key = pair.Key;
+			value = pair.Value;
 		}
 	}
 }

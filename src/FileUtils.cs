@@ -112,12 +112,12 @@ namespace Utilities
         /// </summary>
         private static string GetNextFilename(string pattern)
         {
-            string tmp = string.Format(pattern, 1);
-            if (tmp == pattern)
+            string firstFilename = string.Format(pattern, 1);
+            if (firstFilename == pattern)
                 throw new ArgumentException("The pattern must include an index place-holder", "pattern");
 
-            if (!File.Exists(tmp))
-                return tmp; // short-circuit if no matches
+            if (!File.Exists(firstFilename))
+                return firstFilename; // short-circuit if no matches
 
             // Doubles max until a missing index is found, then binary-searches between the last
             // existing index and it. Example: 1 to 5 exist, probes 2, 4, 8 give min 4, max 8, then

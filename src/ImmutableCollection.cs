@@ -45,9 +45,9 @@ namespace Utilities
             return new ImmutableCollection<T>(list.Count, list);
         }
 
-        public static IImmutableCollection<T> AsCollection<T>(this IImmutableSet<T> list)
+        public static IImmutableCollection<T> AsCollection<T>(this IImmutableSet<T> set)
         {
-            return new ImmutableCollection<T>(list.Count, list);
+            return new ImmutableCollection<T>(set.Count, set);
         }
 
         public static IImmutableCollection<KeyValuePair<K, V>> AsCollection<K, V>(this IImmutableDictionary<K, V> dictionary)

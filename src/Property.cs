@@ -191,14 +191,14 @@ namespace Utilities
         public static System.IDisposable TwoWayBind<T>(
            this IProperty<T> first, IProperty<T> second)
         {
-            var disp1 = BindTo(first, second);
-            System.IDisposable disp2 = BindTo(second, first);
+            var firstToSecond = BindTo(first, second);
+            System.IDisposable secondToFirst = BindTo(second, first);
 
             // Disposing the result ends both directions together.
             return ExplicitDisposable.Create(() =>
             {
-                disp1.Dispose();
-                disp2.Dispose();
+                firstToSecond.Dispose();
+                secondToFirst.Dispose();
             });
         }
 

@@ -151,9 +151,9 @@ namespace Utilities
                     // hit the empty action and are dropped; the real observer is installed only
                     // after subscription completes.
                     var send = new Action(() => { });
-                    var d = source.RawSubscribe(() => send());
+                    var subscription = source.RawSubscribe(() => send());
                     send = action;
-                    return d;
+                    return subscription;
                 },
                 () => source.Value);
         }

@@ -295,9 +295,9 @@ namespace Utilities
         {
             private RequestPile Parent;
 
-            public Request(RequestPile request)
+            public Request(RequestPile parent)
             {
-                Parent = request;
+                Parent = parent;
                 Parent.Requests.Add(this);
                 if (Parent.Requests.Count == 1)
                 {

@@ -67,7 +67,7 @@ namespace Utilities
                 return base.Deserialize(reader);
         }
 
-        public new object Deserialize(XmlReader stream)
+        public new object Deserialize(XmlReader xmlReader)
         {
             // Always throws, so every read goes through the reader settings configured above.
             throw new System.NotSupportedException("This serializer member is not supported.");

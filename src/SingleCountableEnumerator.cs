@@ -22,7 +22,7 @@ namespace Utilities
         /// -1 means before the start, 0 means on the value, and anything above 0 means past the
         /// end.
         /// </summary>
-        private int _Current = -1;
+        private int _Position = -1;
 
 
         public SingleCountableEnumerator(T value)
@@ -32,7 +32,7 @@ namespace Utilities
         
         private T GetCurrent()
         {
-            if (this._Current != 0)
+            if (this._Position != 0)
                 throw new InvalidOperationException();
             
             return this._Value;
@@ -43,13 +43,13 @@ namespace Utilities
         /// </summary>
         public bool MoveNext()
         {
-            this._Current++;
-            return this._Current == 0;
+            this._Position++;
+            return this._Position == 0;
         }
         
         public void Reset()
         {
-            this._Current = -1;
+            this._Position = -1;
         }
 
         public void Dispose()

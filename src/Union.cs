@@ -56,8 +56,8 @@ namespace Utilities
 
         public override bool Equals(object obj) => Equals(obj as UnitUnion<T, E>);
 
-        static int GetNullableHashCode<X>(X obj)
-            => obj == null ? 0 : obj.GetHashCode();
+        static int GetNullableHashCode<X>(X value)
+            => value == null ? 0 : value.GetHashCode();
         
         /// <summary>
         /// Hashes the state flag and only the active side, so it agrees with Equals. A null active
