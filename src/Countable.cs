@@ -194,7 +194,7 @@ namespace Utilities
 
         /// <summary>
         /// Swaps with the neighbour; at the first or last index the neighbour is out of range and
-        /// the replacement throws.
+        /// reading it throws.
         /// </summary>
         public static ICountable<T> Step<T>(this ICountable<T> source, Int32 index, Boolean forward)
         {

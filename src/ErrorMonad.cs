@@ -160,7 +160,7 @@ namespace Utilities
         }
 
         /// <summary>
-        /// Combines two error monads "horizontally" into one, throwing the error of the first one if it has one
+        /// Combines two error monads "horizontally" into one, passing on the error of the first one if it has one
         /// </summary>
         /// <typeparam name="T">Value type of the left monad</typeparam>
         /// <typeparam name="R">Value type of the resulting monad</typeparam>
@@ -178,7 +178,7 @@ namespace Utilities
         }
 
         /// <summary>
-        /// Combines two error monads "vertically" into one, throwing the error of the first one if it has one
+        /// Combines two error monads "vertically" into one, passing on the error of the first one if it has one
         /// </summary>
         /// <typeparam name="R">Value type of the resulting monad</typeparam>
         /// <param name="left">Monad to combine with</param>

@@ -362,8 +362,8 @@ namespace Utilities
 		}
 
 		/// <summary>
-		/// Selectors run lazily while the constructor enumerates, and once more when that pass
-		/// reads the builder, so they should be pure.
+		/// Selectors run lazily, once per item, while the constructor enumerates the source, so
+		/// they should be pure.
 		/// </summary>
 		public static IImmutableBijection<TLeft, TRight> ToImmutableBijection<TSource, TLeft, TRight>(
 			this IEnumerable<TSource> source, Func<TSource, TLeft> leftSelector, Func<TSource, TRight> rightSelector, IEqualityComparer<TLeft> leftComparar, IEqualityComparer<TRight> rightComparer)

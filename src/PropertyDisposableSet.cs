@@ -25,8 +25,8 @@ namespace Utilities
             Source = source;
             Subscription = Source.SubscribeToChanges(changeInfo =>
             {
-                // Reference comparison means an equal but distinct instance is still reported as a
-                // replace.
+                // Equal values are already filtered out by SubscribeToChanges, so this only skips a
+                // first value that is null.
                 if (changeInfo.Old != changeInfo.New)
                 {
                     // From null to a value is an add against an empty old set, and from a value to

@@ -45,7 +45,7 @@ namespace Utilities {
 	/// }
 	/// </code>
 	/// </summary>
-	public class Transaction: ITransaction { // @Unsafe not thread-safe
+	public class Transaction: ITransaction { // not thread-safe
 		#region fields
 
 		/// <summary>
